@@ -9,7 +9,7 @@ using KSoGalritiaBD.ServiceReference;
 
 namespace KSoGalritiaWCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KSoGalritiaWCF : IKSoGalritiaWCF
     {
         // Shared by every session. A data packet is the rows as UTF-8 lines.

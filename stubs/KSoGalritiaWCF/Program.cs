@@ -2,7 +2,6 @@
 // net.tcp://localhost:PORT/KSoGalritiaWCF until its input ends or it is stopped.
 using System;
 using System.ServiceModel;
-using System.ServiceModel.Description;
 using KSoGalritiaBD.ServiceReference;
 
 namespace KSoGalritiaWCF
@@ -14,7 +13,6 @@ namespace KSoGalritiaWCF
             ServiceHost host = new ServiceHost(typeof(KSoGalritiaWCF));
             host.AddServiceEndpoint(typeof(IKSoGalritiaWCF), new NetTcpBinding(SecurityMode.None),
                 "net.tcp://localhost:" + puerto + "/KSoGalritiaWCF");
-            host.Description.Behaviors.Find<ServiceDebugBehavior>().IncludeExceptionDetailInFaults = true;
             host.Open();
             return host;
         }

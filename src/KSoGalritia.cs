@@ -75,12 +75,14 @@ namespace KSoGalritiaBD
 
         /// <summary>
         /// The values are kept so InicializaServer can rebuild an identical channel after a
-        /// communication failure. Each call replaces the channel without closing the previous one.
+        /// communication failure. Each call aborts the previous channel before replacing it.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IKSoGalritiaWCF>(valueA, valueB).Channel;
         }
 
@@ -336,11 +338,7 @@ namespace KSoGalritiaBD
             }
             catch (System.TimeoutException tt)
             {
-                // A timeout does not throw. It returns 0 with the timeout text in p_txtError, and
-                // InicializaServer treats a 0 result as success.
-                p_data_out = 0;
-                p_txtError =  tt.Message;
-                return 0;
+                throw new COMException(tt.GetType().FullName + Message);
             }
 
             catch (Exception ex)
@@ -566,11 +564,18 @@ namespace KSoGalritiaBD
             if (com != null)
             {
                 // A faulted channel must be aborted, because Close on a faulted WCF channel
-                // throws.
+                // throws. So is one that fails to close.
                 if (((IClientChannel)com).State == CommunicationState.Faulted)
                     ((IClientChannel)com).Abort();
                 else
-                    ((IClientChannel)com).Close();
+                    try
+                    {
+                        ((IClientChannel)com).Close();
+                    }
+                    catch (Exception)
+                    {
+                        ((IClientChannel)com).Abort();
+                    }
             }
         }
 

@@ -1,10 +1,12 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
 using System.Threading;
+using KSoGalritiaBD.ServiceReference;
 using Xunit;
 
 namespace KSoGalritiaBD.Tests
@@ -19,17 +21,35 @@ namespace KSoGalritiaBD.Tests
 
         public Servidor()
         {
+            int puerto = PuertoLibre();
+            host = KSoGalritiaWCF.Program.Abrir(puerto);
+            Direccion = "localhost:" + puerto;
+        }
+
+        public static int PuertoLibre()
+        {
             TcpListener libre = new TcpListener(IPAddress.Loopback, 0);
             libre.Start();
             int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
             libre.Stop();
-            host = KSoGalritiaWCF.Program.Abrir(puerto);
-            Direccion = "localhost:" + puerto;
+            return puerto;
         }
 
         public void Dispose()
         {
             host.Abort();
+        }
+    }
+
+    /// <summary>
+    /// The stand-in service with a login that answers after two seconds.
+    /// </summary>
+    public class ServicioLento : KSoGalritiaWCF.KSoGalritiaWCF, IKSoGalritiaWCF
+    {
+        public new int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
+        {
+            Thread.Sleep(2000);
+            return base.ProgramLogin(pDataIN, out pDataOUT, out pStError);
         }
     }
 
@@ -82,6 +102,16 @@ namespace KSoGalritiaBD.Tests
             Assert.Equal(new object[] { "luis" }, datos);
             Assert.NotEqual(0, ks.ProgramLogin(new object[] { "", "clave" }, out datos, out error));
             Assert.Equal("Debe indicar el usuario", error);
+
+            // A login that runs out of time is a failure, not a 0.
+            int puerto = Servidor.PuertoLibre();
+            ServiceHost lento = new ServiceHost(typeof(ServicioLento));
+            lento.AddServiceEndpoint(typeof(IKSoGalritiaWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KSoGalritiaWCF");
+            lento.Open();
+            ks.Set_Appserver("localhost:" + puerto, "KSoGalritiaWCF");
+            ((IContextChannel)typeof(KSoGalritia).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ks)).OperationTimeout = TimeSpan.FromMilliseconds(500);
+            Assert.Throws<COMException>(() => ks.ProgramLogin(new object[] { "luis", "clave" }, out datos, out error));
+            lento.Abort();
         }
 
         [Fact]

@@ -37,8 +37,8 @@ namespace KSoGalritiaBD
     {
         private object g_data_in,g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_servicio;
 
         /// <summary>
         /// This shown text is used for timeouts in every method and for communication errors in the
@@ -64,7 +64,7 @@ namespace KSoGalritiaBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_servicio);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
             {
              throw new COMException(g_Txterror);
@@ -79,8 +79,8 @@ namespace KSoGalritiaBD
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = valueA;
+            g_servicio = valueB;
             if (com != null)
                 ((IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IKSoGalritiaWCF>(valueA, valueB).Channel;

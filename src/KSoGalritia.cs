@@ -102,7 +102,7 @@ namespace KSoGalritiaBD
             }
             catch (FaultException ff)
             {
-                throw new System.Runtime.InteropServices.COMException(ff.Message);
+                throw new COMException(ff.Message);
 
             }
             catch (CommunicationException)
@@ -472,8 +472,7 @@ namespace KSoGalritiaBD
                 // type name.
                 object[] pDataINO = (object[])pDataIN;
 
-                int result = com.GenerarRMT(pDataINO);
-                return result;
+                return com.GenerarRMT(pDataINO);
                 
                 
             }

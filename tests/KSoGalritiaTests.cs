@@ -22,7 +22,7 @@ namespace KSoGalritiaBD.Tests
         public Servidor()
         {
             int puerto = PuertoLibre();
-            host = KSoGalritiaWCF.Program.Abrir(puerto);
+            host = KSoGalritiaWCF.Program.Abrir(puerto, typeof(KSoGalritiaWCF.KSoGalritiaWCF));
             Direccion = "localhost:" + puerto;
         }
 
@@ -105,9 +105,7 @@ namespace KSoGalritiaBD.Tests
 
             // A login that runs out of time is a failure, not a 0.
             int puerto = Servidor.PuertoLibre();
-            ServiceHost lento = new ServiceHost(typeof(ServicioLento));
-            lento.AddServiceEndpoint(typeof(IKSoGalritiaWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + puerto + "/KSoGalritiaWCF");
-            lento.Open();
+            ServiceHost lento = KSoGalritiaWCF.Program.Abrir(puerto, typeof(ServicioLento));
             ks.Set_Appserver("localhost:" + puerto, "KSoGalritiaWCF");
             ((IContextChannel)typeof(KSoGalritia).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ks)).OperationTimeout = TimeSpan.FromMilliseconds(500);
             Assert.Throws<COMException>(() => ks.ProgramLogin(new object[] { "luis", "clave" }, out datos, out error));

@@ -8,9 +8,9 @@ namespace KSoGalritiaWCF
 {
     public static class Program
     {
-        public static ServiceHost Abrir(int puerto)
+        public static ServiceHost Abrir(int puerto, Type servicio)
         {
-            ServiceHost host = new ServiceHost(typeof(KSoGalritiaWCF));
+            ServiceHost host = new ServiceHost(servicio);
             host.AddServiceEndpoint(typeof(IKSoGalritiaWCF), new NetTcpBinding(SecurityMode.None),
                 "net.tcp://localhost:" + puerto + "/KSoGalritiaWCF");
             host.Open();
@@ -19,7 +19,7 @@ namespace KSoGalritiaWCF
 
         public static void Main(string[] args)
         {
-            ServiceHost host = Abrir(int.Parse(args[0]));
+            ServiceHost host = Abrir(int.Parse(args[0]), typeof(KSoGalritiaWCF));
             Console.WriteLine("KSoGalritiaWCF escuchando en el puerto " + args[0]);
             Console.In.ReadToEnd();
             host.Close();
